@@ -1,0 +1,8 @@
+namespace Obvovia.Orm.EntityBroker
+{
+    public class ParamInfo
+    {
+        public string Name;
+        public object Value;
+    }
+}
