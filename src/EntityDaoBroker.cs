@@ -1,6 +1,6 @@
 using System;
 using NHibernate;
-using NHibernate.Expression;
+using NHibernate.Criterion;
 using Obvovia.Orm.EntityBroker;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Collections;
 using System.Collections.Generic;
 using NHibernate;
-using NHibernate.Expression;
+using NHibernate.Criterion;
 using Obvovia.Log;
 using Obvovia.Orm.EntityBroker;
 using System.Transactions;

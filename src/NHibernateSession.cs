@@ -7,6 +7,7 @@ using NHibernate.Cfg;
 using Obvovia.Config;
 using Obvovia.Log;
 using Obvovia.Orm.EntityBroker.Config;
+using Configuration = NHibernate.Cfg.Configuration;
 using System.Web;
 
 namespace Obvovia.Orm.EntityBroker
