@@ -1,0 +1,14 @@
+namespace Obvovia.Orm.EntityBroker.Tests
+{
+    public class Item
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public int Amount { get; set; }
+
+        public static Item Of(string name, int amount, int id = 0)
+        {
+            return new Item { Id = id, Name = name, Amount = amount };
+        }
+    }
+}
