@@ -11,6 +11,7 @@ namespace Obvovia.Orm.EntityBroker
 
         public void Init(HttpApplication context)
         {
+            context.BeginRequest += new EventHandler(Context_BeginRequest);
             context.EndRequest += new EventHandler(Context_EndRequest);
         }
 
