@@ -92,11 +92,10 @@ namespace Obvovia.Orm.EntityBroker
                     _logger.Log(ex, true);
                 }
 
+                if (doFlush)
+                    SessionFlush();
                 tranScope.Complete();
             }
-
-            if (doFlush)
-                SessionFlush();
         }
 
         private void CollectionSessionAction(SessionActionType actionType, IList<T> items, bool doFlush)
@@ -117,10 +116,10 @@ namespace Obvovia.Orm.EntityBroker
                         _logger.Log(ex, true);
                     }
 
+                    if (doFlush)
+                        SessionFlush();
                     tranScope.Complete();
                 }
-                if (doFlush)
-                    SessionFlush();
             }
         }
         #endregion
@@ -181,7 +180,7 @@ namespace Obvovia.Orm.EntityBroker
             T instance = null;
             try
             {
-                instance = _session.Load<T>(id);
+                instance = _session.Get<T>(id);
             }
             catch { }
             return instance;

@@ -2,9 +2,9 @@ namespace Obvovia.Orm.EntityBroker.Tests
 {
     public class Item
     {
-        public int Id { get; set; }
-        public string Name { get; set; }
-        public int Amount { get; set; }
+        public virtual int Id { get; set; }
+        public virtual string Name { get; set; }
+        public virtual int Amount { get; set; }
 
         public static Item Of(string name, int amount, int id = 0)
         {

@@ -21,6 +21,7 @@ namespace Obvovia.Orm.EntityBroker.Tests
             EntityDaoBroker<Item> dao = new EntityDaoBroker<Item>();
 
             Assert.Equal("a", dao.Find(abc[0].Id).Name);
+            Assert.Null(dao.Find(-1));
             Assert.Equal(2, dao.Find(new ParamInfo { Name = "Name", Value = "b" }).Amount);
             Assert.Equal(3, dao.FindByQuery("from Item where Name = 'c'").Amount);
 

@@ -50,6 +50,10 @@ namespace Obvovia.Orm.EntityBroker.Tests
 
             Assert.ThrowsAny<ADOException>(() => new EntityDaoBroker<Item>().Create(Item.Of("a", 2)));
             Assert.Equal("a:1", Table.Rows());
+
+            // the whole list is refused when one of its entities is
+            Assert.ThrowsAny<ADOException>(() => new EntityDaoBroker<Item>().Create(new List<Item> { Item.Of("b", 2), Item.Of("a", 3) }));
+            Assert.Equal("a:1", Table.Rows());
         }
     }
 }
