@@ -182,7 +182,10 @@ namespace Obvovia.Orm.EntityBroker
             {
                 instance = _session.Get<T>(id);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _logger.Log(ex, true);
+            }
             return instance;
         }
 
@@ -205,7 +208,10 @@ namespace Obvovia.Orm.EntityBroker
                 IQuery q = _session.CreateQuery(query);
                 instance = (T)q.UniqueResult();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _logger.Log(ex, true);
+            }
             return instance;
         }
 
@@ -218,7 +224,10 @@ namespace Obvovia.Orm.EntityBroker
 
                 list = criteria.List<T>();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _logger.Log(ex, true);
+            }
             return list;
         }
 
@@ -256,7 +265,10 @@ namespace Obvovia.Orm.EntityBroker
 
                 list = criteria.List<T>();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _logger.Log(ex, true);
+            }
             return list;
         }
 
@@ -273,7 +285,10 @@ namespace Obvovia.Orm.EntityBroker
 
                 list = criteria.List<T>();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _logger.Log(ex, true);
+            }
             return list;
         }
 
@@ -286,7 +301,10 @@ namespace Obvovia.Orm.EntityBroker
 
                 list = q.List<T>();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _logger.Log(ex, true);
+            }
             return list;
         }
 
@@ -299,7 +317,10 @@ namespace Obvovia.Orm.EntityBroker
 
                 list = q.List();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _logger.Log(ex, true);
+            }
             return list;
         }
 

@@ -77,14 +77,16 @@ namespace Obvovia.Orm.EntityBroker
 
         public ISession GetSession(string name)
         {
-            NHibernateSession session = _nhibernateSessionDict[name];
+            NHibernateSession session = null;
+            _nhibernateSessionDict.TryGetValue(name, out session);
 
             return session == null ? null : session.CurrentSession;
         }
 
         public ISessionFactory GetSessionFactory(string name)
         {
-            NHibernateSession session = _nhibernateSessionDict[name];
+            NHibernateSession session = null;
+            _nhibernateSessionDict.TryGetValue(name, out session);
 
             return session == null ? null : session.CurrentFactory;
         }
