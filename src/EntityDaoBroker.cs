@@ -138,8 +138,7 @@ namespace Obvovia.Orm.EntityBroker
 
         public virtual void DeleteAll(bool doFlush)
         {
-            Type instanceType = typeof(T);
-            _broker.Delete(String.Format("from {0}", instanceType.Name), doFlush);
+            _broker.Delete(String.Format("from {0}", typeof(T).Name), doFlush);
         }
 
         public virtual void DeleteAll(string where)
@@ -149,8 +148,7 @@ namespace Obvovia.Orm.EntityBroker
 
         public virtual void DeleteAll(string where, bool doFlush)
         {
-            Type instanceType = typeof(T);
-            _broker.Delete(String.Format("from {0} where {1}", instanceType.Name, where), doFlush);
+            _broker.Delete(String.Format("from {0} where {1}", typeof(T).Name, where), doFlush);
         }
         #endregion
 
