@@ -21,7 +21,7 @@ namespace Obvovia.Orm.EntityBroker
             _logger = new LogHelper(this.GetType());
 
             Config.NHibernateProfile profile = Pattern.SingletonProvider<Config.NHibernateProfile>.Instance;
-            _dbName = profile.GetNameFromAssemble(typeof(T).Assembly.GetName().Name);
+            _dbName = profile.GetNameFromAssembly(typeof(T).Assembly.GetName().Name);
 
             _session = NHibernateSessionManager.Instance.GetSession(_dbName);
             if (_session == null)

@@ -11,7 +11,7 @@ namespace Obvovia.Orm.EntityBroker.Config
 
         #region private value
         private NHibernateSettings _settings = null;
-        private Dictionary<string, string> _assembleDict = null;
+        private Dictionary<string, string> _assemblyDict = null;
         #endregion
 
         #region construct
@@ -19,12 +19,12 @@ namespace Obvovia.Orm.EntityBroker.Config
         {
             _settings = ConfigHelper<NHibernateSettings>.GetSection(NHIBERNATE_SECTION_NAME);
 
-            _assembleDict = new Dictionary<string, string>();
+            _assemblyDict = new Dictionary<string, string>();
             foreach (NHibernateData itemData in _settings.NHibernates)
             {
                 foreach (MappingData subItemData in itemData.Mappings)
                 {
-                    _assembleDict.Add(subItemData.Assembly, itemData.Name);
+                    _assemblyDict.Add(subItemData.Assembly, itemData.Name);
                 }
             }
         }
@@ -46,9 +46,9 @@ namespace Obvovia.Orm.EntityBroker.Config
             get { return _settings.NHibernates; }
         }
 
-        public string GetNameFromAssemble(string assemble)
+        public string GetNameFromAssembly(string assembly)
         {
-            return _assembleDict[assemble];
+            return _assemblyDict[assembly];
         }
         #endregion
     }
