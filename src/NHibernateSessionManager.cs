@@ -50,9 +50,9 @@ namespace Obvovia.Orm.EntityBroker
         {
             if (_profile.HttpModuleEnable && HttpContext.Current != null)
             {
-                foreach (KeyValuePair<string, NHibernateSession> lst in _nhibernateSessionDict)
+                foreach (KeyValuePair<string, NHibernateSession> pair in _nhibernateSessionDict)
                 {
-                    lst.Value.OpenSession();
+                    pair.Value.OpenSession();
                 }
             }
         }
@@ -61,9 +61,9 @@ namespace Obvovia.Orm.EntityBroker
         {
             if (_profile.HttpModuleEnable && HttpContext.Current != null)
             {
-                foreach (KeyValuePair<string, NHibernateSession> lst in _nhibernateSessionDict)
+                foreach (KeyValuePair<string, NHibernateSession> pair in _nhibernateSessionDict)
                 {
-                    lst.Value.CloseSession();
+                    pair.Value.CloseSession();
                 }
             }
         }
