@@ -14,7 +14,7 @@ namespace Obvovia.Config
         #region construct
         public GenericConfigurationElementCollection()
         {
-            ClassConfigAttribute config = (ClassConfigAttribute)typeof(T).GetCustomAttribute(typeof(ClassConfigAttribute));
+            ClassConfigAttribute config = typeof(T).GetCustomAttribute<ClassConfigAttribute>();
             _keyProperty = typeof(T).GetProperty(config.KeyPropertyName);
             AddElementName = config.AddElementName;
         }
